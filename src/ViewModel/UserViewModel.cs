@@ -13,6 +13,8 @@ namespace UserAttendanceApp.ViewModel
         public string Surname { get; set; }
         public string IdNumber { get; set; }
         public string AD { get; set; }
+        public string ADId { get; set; }
+        public string ManagerADId { get; set; }
         public string RoleId { get; set; }
         public string ManagerUserId { get; set; }
         public string RegionId { get; set; }

@@ -8,7 +8,6 @@ using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
 using System;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
-using UserAttendanceApp.Localization;
 using Microsoft.AspNetCore.Components.Authorization;
 using UserAttendanceApp.Constants;
 using System.Threading.Tasks;
@@ -283,6 +282,13 @@ namespace UserAttendanceApp.Pages.Attendance
                 return;
             }
 
+            // Without a configuration the message that OnInitializedAsync set is shown instead.
+            if (string.IsNullOrEmpty(attendanceConfiguration?._id))
+            {
+                notificationAlert.Show();
+                return;
+            }
+
             alertmessage = "Freezing time is passed. So, attendance cannot be recorded/updated.";
             notificationAlert.Show();
         }
@@ -505,7 +511,7 @@ namespace UserAttendanceApp.Pages.Attendance
                 }
 
                 mongoQuery = "{\"Active\":true}";
-                var configrationSP1 = await Client.SearchWithMongoQueryAsync(nameof(ViewModel.Role), 1, 1000, mongoQuery);
+                var configrationSP1 = await Client.SearchWithMongoQueryAsync("Role", 1, 1000, mongoQuery);
                 if (configrationSP1.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = configrationSP1.Result.Message;
@@ -516,7 +522,7 @@ namespace UserAttendanceApp.Pages.Attendance
                 if (roles.Any())
                 {
                     mongoQuery = "{\"Active\":true,\"RoleId\": \"" + AccountService.User.RoleId + "\"}";
-                    var attendanceConfigurationSP = await Client.SearchWithMongoQueryAsync(nameof(AttendanceConfiguration), pageNo, 1000, mongoQuery);
+                    var attendanceConfigurationSP = await Client.SearchWithMongoQueryAsync("AttendanceConfiguration", pageNo, 1000, mongoQuery);
                     if (attendanceConfigurationSP.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
                         alertmessage = attendanceConfigurationSP.Result.Message;
@@ -559,7 +565,7 @@ namespace UserAttendanceApp.Pages.Attendance
                 userBreadcrumb.Clear();
                 if (AccountService.User.UserFeatureIds != null && AccountService.User.UserFeatureIds.Any())
                 {
-                    var userFeatureModuleSP = await Client.SearchWithMongoQueryAsync(nameof(UserFeatures), pageNo, 1000, "{\"Active\":true,\"Name\":\"Peer Access\"}");
+                    var userFeatureModuleSP = await Client.SearchWithMongoQueryAsync("UserFeatures", pageNo, 1000, "{\"Active\":true,\"Name\":\"Peer Access\"}");
                     if (userFeatureModuleSP.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
                         alertmessage = userFeatureModuleSP.Result.Message;
@@ -628,7 +634,7 @@ namespace UserAttendanceApp.Pages.Attendance
                 else
                     aggregateQuery.Add("{\"$match\":{\"$or\":[{\"TerminationDate\": null},{\"TerminationDate\":{ $gte: ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\")}}],\"Active\":true,\"ManagerUserId\": {\"$in\":[" + managerUserTupple.Item1 + "]}}}");
 
-                var getUserList = await Client.SearchWithMongoAggregateAsync(nameof(ViewModel.User), 1, 10000, aggregateQuery);
+                var getUserList = await Client.SearchWithMongoAggregateAsync("User", 1, 10000, aggregateQuery);
                 if (getUserList.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = getUserList.Result.Message;

@@ -1,6 +1,5 @@
 using Blazorise;
 using Blazorise.Components;
-using Blazorise.Icons.FontAwesome;
 using Blazorise.SpinKit;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -16,7 +15,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using UserAttendanceApp.Interfaces;
 using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
 using UserAttendanceCommon;

@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: the brand area of a bar.
+namespace Blazorise;
+
+public class BarBrand : ElementComponent
+{
+    protected override string ClassNames => "navbar-brand";
+}

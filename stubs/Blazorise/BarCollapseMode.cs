@@ -1,0 +1,4 @@
+// Stand-in for Blazorise: how a bar collapses.
+namespace Blazorise;
+
+public enum BarCollapseMode { Small }

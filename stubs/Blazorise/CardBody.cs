@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: the body of a card.
+namespace Blazorise;
+
+public class CardBody : ElementComponent
+{
+    protected override string ClassNames => "card-body";
+}

@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: a grid column.
+namespace Blazorise;
+
+public class Column : ElementComponent
+{
+    protected override string ClassNames => "col";
+}

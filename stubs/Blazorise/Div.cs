@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: a plain div.
+namespace Blazorise;
+
+public class Div : ElementComponent
+{
+
+}

@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: the header of a modal.
+namespace Blazorise;
+
+public class ModalHeader : ElementComponent
+{
+    protected override string ClassNames => "modal-header";
+}

@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: a grid row.
+namespace Blazorise;
+
+public class Row : ElementComponent
+{
+    protected override string ClassNames => "row";
+}

@@ -1,0 +1,7 @@
+// Stand-in for Blazorise: a table row.
+namespace Blazorise;
+
+public class TableRow : ElementComponent
+{
+    protected override string TagName => "tr";
+}
