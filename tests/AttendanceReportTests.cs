@@ -27,6 +27,7 @@ namespace UserAttendanceApp.Tests
             cut.WaitForAssertion(() => Assert.Equal(Days(3, 2, 1), Dates()), Wait);
 
             await Click(2, "Update");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".loader")), Wait);
             await cut.InvokeAsync(() => cut.Find("button.btn-primary").Click());
             cut.WaitForAssertion(() => Assert.Equal("Verified/Completed", cut.FindAll("tbody tr")[1].QuerySelectorAll("td")[4].TextContent), Wait);
             Assert.Equal("Verification Pending/Completion Pending", cut.FindAll("tbody tr")[2].QuerySelectorAll("td")[4].TextContent);

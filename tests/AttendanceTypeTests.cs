@@ -71,13 +71,25 @@ namespace UserAttendanceApp.Tests
         }
 
         [Fact]
+        public async Task EditingAnUnknownTypeShowsTheServersMessage()
+        {
+            await SignIn("user-admin");
+            var edit = Render<AttendanceTypeEdit>(parameters => parameters.Add(page => page.Id, "missing"));
+
+            edit.WaitForAssertion(() => Assert.Contains("No AttendanceType with id missing.", edit.Markup), Wait);
+        }
+
+        [Fact]
         public async Task TheAdminPagesRefuseOtherRoles()
         {
             await SignIn("user-manager");
 
             var types = Render<AttendanceType>();
-            types.WaitForAssertion(() => Assert.Contains("User is not configured to access attendance type.", types.Markup), Wait);
-            Assert.Contains("hidden", types.Find("div.card").GetAttribute("style"));
+            types.WaitForAssertion(() =>
+            {
+                Assert.Contains("User is not configured to access attendance type.", types.Markup);
+                Assert.Contains("hidden", types.Find("div.card").GetAttribute("style"));
+            }, Wait);
 
             var report = Render<AttendanceReport>();
             report.WaitForAssertion(() => Assert.Contains("User is not configured to access report.", report.Markup), Wait);

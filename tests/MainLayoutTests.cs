@@ -27,8 +27,11 @@ namespace UserAttendanceApp.Tests
             var cut = SignInAs("Mark Manager", "Manager@Example.com");
 
             var accountService = Services.GetRequiredService<IAccountService>();
-            cut.WaitForAssertion(() => Assert.Equal("user-manager", accountService.User?._id), Wait);
-            Assert.Equal("Mark Manager", accountService.AgentName);
+            cut.WaitForAssertion(() =>
+            {
+                Assert.Equal("user-manager", accountService.User?._id);
+                Assert.Equal("Mark Manager", accountService.AgentName);
+            }, Wait);
             Assert.Contains("Hello, Mark Manager!", cut.Markup);
             Assert.Contains("Attendance Adjustments", cut.Markup);
         }
