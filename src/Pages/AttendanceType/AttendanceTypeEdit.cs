@@ -9,7 +9,6 @@ using Blazorise;
 using Newtonsoft.Json;
 using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
-using UserAttendanceCommon;
 
 namespace UserAttendanceApp.Pages.AttendanceType
 {
@@ -143,21 +142,21 @@ namespace UserAttendanceApp.Pages.AttendanceType
         /// </summary>
         private async Task OnSave()
         {
-            SwaggerResponse<GenericResponse> response;
-            if (string.IsNullOrEmpty(attendanceType._id))
+            var isNew = string.IsNullOrEmpty(attendanceType._id);
+            if (isNew)
             {
                 attendanceType.CreatedBy = AccountService.User?._id;
                 attendanceType.CreateDate = DateTime.Now;
-                var document = attendanceType.GetType().GetProperties().ToDictionary(prop => prop.Name, prop => prop.GetValue(attendanceType, null));
-                response = await Client.CreateModuleCollectionAsync("AttendanceType", document);
             }
             else
             {
                 attendanceType.UpdatedBy = AccountService.User?._id;
                 attendanceType.UpdatedDate = DateTime.Now;
-                var document = attendanceType.GetType().GetProperties().ToDictionary(prop => prop.Name, prop => prop.GetValue(attendanceType, null));
-                response = await Client.UpdateModuleCollectionAsync("AttendanceType", attendanceType._id, document);
             }
+            var document = attendanceType.GetType().GetProperties().ToDictionary(prop => prop.Name, prop => prop.GetValue(attendanceType, null));
+            var response = isNew
+                ? await Client.CreateModuleCollectionAsync("AttendanceType", document)
+                : await Client.UpdateModuleCollectionAsync("AttendanceType", attendanceType._id, document);
             if (response.StatusCode != 200)
             {
                 alertmessage = response.Result.Message;
