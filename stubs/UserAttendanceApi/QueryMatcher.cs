@@ -27,9 +27,8 @@ public static class QueryMatcher
             var ok = element.Name switch
             {
                 "$or" => Clauses(element).Any(c => Matches(document, c)),
-                "$and" => Clauses(element).All(c => Matches(document, c)),
                 _ when element.Name.StartsWith('$') => throw new FormatException($"Unsupported operator {element.Name}."),
-                _ => MatchesField(Lookup(document, element.Name), element.Value)
+                _ => MatchesField(document.GetValue(element.Name, null), element.Value)
             };
             if (!ok) return false;
         }
@@ -41,17 +40,6 @@ public static class QueryMatcher
         if (element.Value is not BsonArray array || array.Any(v => v is not BsonDocument))
             throw new FormatException($"{element.Name} needs an array of documents.");
         return array.Cast<BsonDocument>();
-    }
-
-    /// <summary>Follows a dotted path; null when a part is missing.</summary>
-    private static BsonValue Lookup(BsonDocument document, string path)
-    {
-        BsonValue current = document;
-        foreach (var part in path.Split('.'))
-        {
-            if (current is not BsonDocument doc || !doc.TryGetValue(part, out current)) return null;
-        }
-        return current;
     }
 
     private static bool MatchesField(BsonValue field, BsonValue condition)
@@ -71,15 +59,9 @@ public static class QueryMatcher
     {
         switch (name)
         {
-            case "$eq": return EqualsOrContains(field, argument);
-            case "$ne": return !EqualsOrContains(field, argument);
             case "$in": return InList(name, argument).Any(v => EqualsOrContains(field, v));
-            case "$nin": return !InList(name, argument).Any(v => EqualsOrContains(field, v));
-            case "$gt": return CompareAny(field, argument, c => c > 0);
             case "$gte": return CompareAny(field, argument, c => c >= 0);
-            case "$lt": return CompareAny(field, argument, c => c < 0);
             case "$lte": return CompareAny(field, argument, c => c <= 0);
-            case "$exists": return (field != null) == argument.ToBoolean();
             case "$options": return true;
             case "$regex":
                 var options = ops.TryGetValue("$options", out var o) ? o.AsString
