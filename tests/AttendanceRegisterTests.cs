@@ -17,9 +17,6 @@ namespace UserAttendanceApp.Tests
         private static IElement Row(IRenderedComponent<AttendanceRegister> cut, string name) =>
             cut.FindAll("tbody tr").Single(row => row.QuerySelector("td").TextContent.StartsWith(name));
 
-        private static Task Click(IRenderedComponent<AttendanceRegister> cut, Func<IElement> scope, string text) =>
-            cut.InvokeAsync(() => scope().QuerySelectorAll("button").Single(button => button.TextContent == text).Click());
-
         private IRenderedComponent<AttendanceRegister> RenderTeam(params string[] names)
         {
             var cut = Render<AttendanceRegister>();

@@ -16,9 +16,6 @@ namespace UserAttendanceApp.Tests
         private static string[] Descriptions(IRenderedComponent<IComponent> cut) =>
             cut.FindAll("tbody tr").Select(row => row.QuerySelectorAll("td")[1].TextContent).OrderBy(text => text).ToArray();
 
-        private static Task Click(IRenderedComponent<IComponent> cut, Func<IElement> scope, string text) =>
-            cut.InvokeAsync(() => scope().QuerySelectorAll("button").First(button => button.TextContent.Trim() == text).Click());
-
         private IRenderedComponent<IComponent> RenderList(params string[] descriptions)
         {
             IRenderedComponent<IComponent> cut = Render<AttendanceType>();

@@ -1,7 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using AngleSharp.Dom;
 using Bunit;
 using Bunit.TestDoubles;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -44,6 +47,12 @@ namespace UserAttendanceApp.Tests
             await Services.GetRequiredService<IAccountService>().SetUser(user);
             Auth.SetAuthorized(user.Name);
         }
+
+        /// <summary>
+        /// Clicks the one button with that caption inside the scope, found afresh on the renderer.
+        /// </summary>
+        protected static Task Click<TComponent>(IRenderedComponent<TComponent> cut, Func<IElement> scope, string text) where TComponent : IComponent =>
+            cut.InvokeAsync(() => scope().QuerySelectorAll("button").Single(button => button.TextContent.Trim() == text).Click());
 
         protected override void Dispose(bool disposing)
         {
