@@ -39,8 +39,11 @@ namespace UserAttendanceApp.Tests
             Assert.Equal("at-sick", cut.FindAll("tbody tr")[1].QuerySelector("select").GetAttribute("value"));
 
             await Click(1, "Add");
-            cut.WaitForAssertion(() => Assert.Contains("Attendance cannot be added as the attendance for the user already exists.", cut.Markup), Wait);
-            Assert.Equal(4, Dates().Length);
+            cut.WaitForAssertion(() =>
+            {
+                Assert.Contains("Attendance cannot be added as the attendance for the user already exists.", cut.Markup);
+                Assert.Equal(4, Dates().Length);
+            }, Wait);
         }
     }
 }
