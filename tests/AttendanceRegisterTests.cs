@@ -34,6 +34,8 @@ namespace UserAttendanceApp.Tests
             cut.WaitForAssertion(() => Assert.NotEmpty(Row(cut, "Bella").QuerySelector("input[type=time]").GetAttribute("value") ?? ""), Wait);
             await Click(cut, () => cut.Find("div.card"), "Save");
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".loader")), Wait);
+            var untouched = await Client.SearchWithMongoQueryAsync("AttendanceRegister", 1, 10, "{\"UserId\":{\"$in\":[\"user-trainee\",\"user-peer\"]}}");
+            Assert.Equal(0, untouched.Result.TotalCount);
 
             var reloaded = RenderTeam("Bella Agent", "Nina New", "Peter Peer");
             Assert.Equal("at-present", Row(reloaded, "Bella").QuerySelector("select").GetAttribute("value"));
@@ -82,6 +84,35 @@ namespace UserAttendanceApp.Tests
 
             cut.WaitForAssertion(() => Assert.Contains("Freezing time is passed. So, attendance cannot be recorded/updated.", cut.Markup), Wait);
             Assert.DoesNotContain(cut.FindAll("button"), button => button.TextContent == "Save");
+
+            await cut.InvokeAsync(() => cut.Find("input[placeholder='Search Agent']").Input("nobody"));
+            await Click(cut, () => cut.Find("div.card"), "Search");
+            cut.WaitForAssertion(() =>
+            {
+                Assert.Empty(cut.FindAll(".loader"));
+                Assert.Contains("No Data Found", cut.Markup);
+                Assert.DoesNotContain("Freezing time", cut.Markup);
+            }, Wait);
+        }
+
+        [Fact]
+        public async Task AUserWithoutPeerAccessAmongTheirFeaturesGetsTheirOwnTeam()
+        {
+            await Client.UpdateModuleCollectionAsync("User", "user-teamlead", new Dictionary<string, object> { ["UserFeatureIds"] = new[] { "feature-other" } });
+            await SignIn("user-teamlead");
+
+            RenderTeam("Bella Agent", "Nina New", "Peter Peer");
+        }
+
+        [Fact]
+        public async Task AVerifyOnlyRoleMaySaveAndVerify()
+        {
+            await Client.UpdateModuleCollectionAsync("AttendanceConfiguration", "config-teamlead", new Dictionary<string, object> { ["Features"] = new[] { "Verify" } });
+            await SignIn("user-teamlead");
+            var cut = RenderTeam("Bella Agent", "Nina New", "Peter Peer");
+
+            Assert.Contains(cut.FindAll("button"), button => button.TextContent == "Save");
+            Assert.Contains("Verify All", Row(cut, "Bella").TextContent);
         }
 
         [Fact]

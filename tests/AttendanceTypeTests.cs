@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Bunit;
@@ -39,6 +40,25 @@ namespace UserAttendanceApp.Tests
             await cut.InvokeAsync(() => cut.Find("input[type=checkbox]").Change(true));
             await Click(cut, () => cut.Find("div.card"), "Search");
             cut.WaitForAssertion(() => Assert.Equal(new[] { "Leave", "Training" }, Descriptions(cut)), Wait);
+        }
+
+        [Fact]
+        public async Task ANewSearchStartsAtTheFirstPage()
+        {
+            for (var i = 1; i <= 21; i++)
+                await Client.CreateModuleCollectionAsync("AttendanceType", new Dictionary<string, object> { ["ShortCode"] = "X" + i, ["Description"] = "Extra " + i, ["Active"] = true });
+            await SignIn("user-admin");
+            var cut = Render<AttendanceType>();
+            cut.WaitForAssertion(() => Assert.Equal(10, Descriptions(cut).Length), Wait);
+            var firstPage = Descriptions(cut);
+            await Click(cut, () => cut.Find("div.card"), "Next");
+            cut.WaitForAssertion(() => Assert.Equal(10, Descriptions(cut).Except(firstPage).Count()), Wait);
+            await Click(cut, () => cut.Find("div.card"), "Next");
+            cut.WaitForAssertion(() => Assert.Equal(5, Descriptions(cut).Length), Wait);
+
+            await cut.InvokeAsync(() => cut.Find("input[placeholder='Search Attendance Type']").Input("Present"));
+            await Click(cut, () => cut.Find("div.card"), "Search");
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "Present" }, Descriptions(cut)), Wait);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using System.Security.Claims;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -46,6 +47,18 @@ namespace UserAttendanceApp.Tests
             var navigation = Services.GetRequiredService<NavigationManager>();
             cut.WaitForAssertion(() => Assert.EndsWith("authentication/logout", navigation.Uri), Wait);
             Assert.Equal(alert, JSInterop.VerifyInvoke("alert").Arguments.Single());
+            Assert.Null(Services.GetRequiredService<IAccountService>().User);
+        }
+
+        [Fact]
+        public void AUserCheckThatFailsSignsOut()
+        {
+            // Without a base address every request throws before it is sent.
+            Services.AddSingleton(new UserAttendanceApiServiceClient(new HttpClient()));
+            var cut = SignInAs("Mark Manager", "manager@example.com");
+
+            var navigation = Services.GetRequiredService<NavigationManager>();
+            cut.WaitForAssertion(() => Assert.EndsWith("authentication/logout", navigation.Uri), Wait);
             Assert.Null(Services.GetRequiredService<IAccountService>().User);
         }
     }

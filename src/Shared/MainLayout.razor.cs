@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Newtonsoft.Json;
 using Microsoft.JSInterop;
 using System.Security.Claims;
+using UserAttendanceCommon;
 
 namespace UserAttendanceApp.Shared
 {
@@ -274,8 +275,17 @@ namespace UserAttendanceApp.Shared
                 var escapedEmail = Regex.Escape(userEmail).Replace("/", "\\/");
                 var query = "{\"Active\":true,\"AD\":/^" + escapedEmail + "$/i}";
 
-                // Asks for page 1 with up to 1000 records from the User collection.
-                var result = await Client.SearchWithMongoQueryAsync("User", 1, 1000, query);
+                // Asks for page 1 with up to 1000 records from the User collection. A call that throws,
+                // such as on a network failure, counts as a failed status with its message.
+                SwaggerResponse<GenericResponse> result;
+                try
+                {
+                    result = await Client.SearchWithMongoQueryAsync("User", 1, 1000, query);
+                }
+                catch (Exception ex)
+                {
+                    result = new SwaggerResponse<GenericResponse>(0, new GenericResponse { Message = ex.Message });
+                }
                 // Any status other than 200 ends the session and shows the server's message.
                 if (result.StatusCode != 200)
                 {

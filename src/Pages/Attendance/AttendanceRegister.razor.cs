@@ -289,7 +289,9 @@ namespace UserAttendanceApp.Pages.Attendance
                 return;
             }
 
-            alertmessage = "Freezing time is passed. So, attendance cannot be recorded/updated.";
+            // A message that a load or search set stays; the freeze text only fills an empty alert.
+            if (string.IsNullOrEmpty(alertmessage))
+                alertmessage = "Freezing time is passed. So, attendance cannot be recorded/updated.";
             notificationAlert.Show();
         }
 
@@ -456,8 +458,7 @@ namespace UserAttendanceApp.Pages.Attendance
             item.AttendanceTypeId = value;
             if (string.IsNullOrEmpty(value))
                 item.AttendanceTime = null;
-
-            if (!item.AttendanceTime.HasValue)
+            else if (!item.AttendanceTime.HasValue)
             {
                 var localTime = DateTime.UtcNow.AddHours(2).TimeOfDay;
                 item.AttendanceTime = new TimeSpan(localTime.Hours, localTime.Minutes, 0);
@@ -559,8 +560,8 @@ namespace UserAttendanceApp.Pages.Attendance
                     }
 
                     double freeShow = attendanceConfiguration.FreezeTime;
-                    freezeTime = DateTime.Now.Date.AddHours(freeShow);
-                    showSaveButton = attendanceConfiguration.Features.Any(x => x == "Save") && DateTime.UtcNow.AddHours(2) <= freezeTime;
+                    freezeTime = DateTime.UtcNow.AddHours(2).Date.AddHours(freeShow);
+                    showSaveButton = saveFeature && DateTime.UtcNow.AddHours(2) <= freezeTime;
                 }
                 userBreadcrumb.Clear();
                 if (AccountService.User.UserFeatureIds != null && AccountService.User.UserFeatureIds.Any())
@@ -570,6 +571,7 @@ namespace UserAttendanceApp.Pages.Attendance
                     {
                         alertmessage = userFeatureModuleSP.Result.Message;
                         this.notificationAlert.Show();
+                        this.pageProgressVisible = false;
                     }
                     else
                     {
@@ -579,10 +581,17 @@ namespace UserAttendanceApp.Pages.Attendance
 
                         if (AccountService.User.UserFeatureIds.Contains(userAttendanceFeature))
                             await GetCollection(("\"" + AccountService.User._id + "\",\"" + AccountService.User.ManagerUserId + "\"", AccountService.User.Name));
+                        else
+                            await GetCollection(("\"" + AccountService.User._id + "\"", AccountService.User.Name));
                     }
                 }
                 else
                     await GetCollection(("\"" + AccountService.User._id + "\"", AccountService.User.Name));
+            }
+            else
+            {
+                alertmessage = "No Data Found";
+                this.pageProgressVisible = false;
             }
         }
 
@@ -762,7 +771,7 @@ namespace UserAttendanceApp.Pages.Attendance
             {
                 this.pageProgressVisible = true;
                 List<AddModuleRequest> bulkUpsert = new List<AddModuleRequest>();
-                foreach (var model in userAttendanceViewModels)
+                foreach (var model in userAttendanceViewModels.Where(x => x.ValueChanged))
                 {
                     var search = "{\"AttendanceDate\":ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-ddT00:00:00.000+00:00") + "\"), \"Active\":true,\"UserId\":\"" + model.UserId + "\"}";
                     var getattendanceList = await Client.SearchWithMongoQueryAsync(nameof(AttendanceRegister), pageNo, pageNo, search);
@@ -771,6 +780,10 @@ namespace UserAttendanceApp.Pages.Attendance
                     {
                         alertmessage = getattendanceList.Result.Message;
                         this.notificationAlert.Show();
+                        // Nothing is saved, so the edits stay on screen for another try.
+                        this.pageProgressVisible = false;
+                        disableSaveButton = false;
+                        return;
                     }
                     else
                     {

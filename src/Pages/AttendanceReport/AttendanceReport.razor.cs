@@ -464,7 +464,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
             {
                 item.AttendanceTime = null;
             }
-            if (!item.AttendanceTime.HasValue)
+            else if (!item.AttendanceTime.HasValue)
             {
                 item.AttendanceTime = new TimeSpan(DateTime.UtcNow.AddHours(2).TimeOfDay.Hours, DateTime.UtcNow.AddHours(2).TimeOfDay.Minutes, 0);
                 StateHasChanged();
@@ -747,7 +747,13 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                 }
 
                 UserViewModel result = users.FirstOrDefault(x => x._id == userId);
-                attendanceRegister.AttendanceDate = DateTime.Today.Date == addDate.Date ? addDate.ToUniversalTime().Date : addDate.Date;
+                if (result == null)
+                {
+                    alertmessage = "Select User";
+                    notificationAlert.Show();
+                    return;
+                }
+                attendanceRegister.AttendanceDate = DateTime.Today.Date == addDate.Date ? DateTime.SpecifyKind(addDate.Date, DateTimeKind.Utc) : addDate.Date;
                 attendanceRegister.UserId = userId;
                 attendanceRegister.CreatedBy = AccountService.User._id;
                 attendanceRegister.CreateDate = DateTime.Now;

@@ -186,7 +186,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
                 {
                     bodyBuilder.OpenComponent<Button>(57);
                     bodyBuilder.AddAttribute(58, "Color", Color.Primary);
-                    bodyBuilder.AddAttribute(59, "Clicked", EventCallback.Factory.Create(this, () => GetCollection(false)));
+                    bodyBuilder.AddAttribute(59, "Clicked", EventCallback.Factory.Create(this, () => { pageNo = 0; return GetCollection(true); }));
                     bodyBuilder.AddAttribute(60, "ChildContent", (RenderFragment)(buttonBuilder =>
                     {
                         buttonBuilder.AddContent(61, "Search");
@@ -414,6 +414,9 @@ namespace UserAttendanceApp.Pages.AttendanceType
             {
                 alertmessage = "User not found";
                 pageProgressVisible = false;
+                // Initialize may have awaited past the first render, whose OnAfterRenderAsync then
+                // found no message.
+                notificationAlert?.Show();
                 return;
             }
             await GetAttendanceTypeConfig();
@@ -455,8 +458,9 @@ namespace UserAttendanceApp.Pages.AttendanceType
         /// <summary>
         /// Loads one page of attendance types, moving forward when isNext is true and otherwise
         /// back one page, but never below page 1. pageNo starts at 0, so the first call with true
-        /// requests page 1. The Search button and Previous both pass false: on page 1 or 0 they
-        /// reload the same page, and on page 3 they load page 2.
+        /// requests page 1. The Search button resets pageNo to 0 first, so a new search starts at
+        /// page 1. Previous passes false: on page 1 or 0 it reloads the same page, and on page 3 it
+        /// loads page 2.
         /// </summary>
         private async Task GetCollection(bool isNext)
         {
@@ -571,18 +575,26 @@ namespace UserAttendanceApp.Pages.AttendanceType
             // Property names become the update keys, so renaming a view-model property changes the
             // field name that gets written.
             var updates = model.GetType().GetProperties().ToDictionary(prop => prop.Name, prop => prop.GetValue(model, null));
-            var response = await Client.UpdateModuleCollectionAsync("AttendanceType", model._id, updates);
-            if (response.StatusCode != 200)
+            try
             {
-                alertmessage = response.Result.Message;
-                notificationAlert.Show();
+                var response = await Client.UpdateModuleCollectionAsync("AttendanceType", model._id, updates);
+                if (response.StatusCode != 200)
+                {
+                    alertmessage = response.Result.Message;
+                    notificationAlert.Show();
+                }
+                else
+                {
+                    pageProgressVisible = false;
+                    // Resets to 0 so that GetCollection(true) reloads from page 1 after the delete.
+                    pageNo = 0;
+                    await GetCollection(true);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                pageProgressVisible = false;
-                // Resets to 0 so that GetCollection(true) reloads from page 1 after the delete.
-                pageNo = 0;
-                await GetCollection(true);
+                alertmessage = ex.Message;
+                notificationAlert.Show();
             }
             pageProgressVisible = false;
         }
