@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using UserAttendanceApp.ViewModel;
 using UserAttendanceApp.Services;
+using UserAttendanceApp.Constants;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Newtonsoft.Json;
@@ -287,7 +288,7 @@ namespace UserAttendanceApp.Shared
                     result = new SwaggerResponse<GenericResponse>(0, new GenericResponse { Message = ex.Message });
                 }
                 // Any status other than 200 ends the session and shows the server's message.
-                if (result.StatusCode != 200)
+                if (result.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     await JSRuntime.InvokeVoidAsync("alert", result.Result.Message);
                     // The sign-out state must be set before navigating to authentication/logout,

@@ -15,6 +15,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using UserAttendanceApp.Constants;
 using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
 using UserAttendanceCommon;
@@ -493,7 +494,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     pageLoadProgressVisible = true;
                     var response = await Client.SearchWithMongoQueryAsync("AttendanceType", 1, 1000, leavetype);
                     pageLoadProgressVisible = false;
-                    if (response.StatusCode != 200)
+                    if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
                         alertmessage = response.Result.Message;
                     }
@@ -533,7 +534,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                 await Client.SearchWithMongoQueryAsync("AttendanceConfiguration",
                     1, 1000, leavetype);
             pageProgressVisible = false;
-            if (response.StatusCode != 200)
+            if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
                 alertmessage = response.Result.Message;
             }
@@ -585,7 +586,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     var query = "{\"Active\":true,\"_id\": \"" + userId + "\"}";
                     pageProgressVisible = true;
                     var response = await Client.GetModuleAsync("User", userId);
-                    if (response.StatusCode != 200)
+                    if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
                         pageProgressVisible = false;
                         alertmessage = response.Result.Message;
@@ -604,7 +605,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                         var attendanceResponse =
                             await Client.SearchWithMongoQueryAsync(
                                 "AttendanceRegister", 1, 1000, query);
-                        if (attendanceResponse.StatusCode != 200)
+                        if (attendanceResponse.StatusCode != (int)ApiStatusCode.Status200OK)
                         {
                             pageProgressVisible = false;
                             alertmessage = attendanceResponse.Result.Message;
@@ -680,7 +681,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                 }
 
 
-                if (response.StatusCode != 200)
+                if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = response.Result.Message;
                     notificationAlert.Show();
@@ -728,7 +729,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     await Client.SearchWithMongoQueryAsync(
                         "AttendanceRegister", 1, 1000, query);
                 pageProgressVisible = false;
-                if (attendanceResponse.StatusCode != 200)
+                if (attendanceResponse.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = attendanceResponse.Result.Message;
                     notificationAlert.Show();
@@ -771,7 +772,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                 var response = await Client.CreateModuleCollectionAsync(
                                     "AttendanceRegister", dictionary);
                 pageProgressVisible = false;
-                if (response.StatusCode != 200)
+                if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = response.Result.Message;
                     notificationAlert.Show();
@@ -815,7 +816,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                    "{\"$or\": [{\"Name\": {\"$regex\": " + searchPattern + ",\"$options\" : \"i\"}}, {\"Surname\": {\"$regex\": " + searchPattern + ",\"$options\" : \"i\"}}, {\"ADId\": {\"$regex\": " + searchPattern + ",\"$options\" : \"i\"}}], \"Active\":true}";
             pageProgressVisible = true;
             var response = await Client.SearchWithMongoQueryAsync("User", 1, 1000, query);
-            if (response.StatusCode != 200)
+            if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
                 alertmessage = response.Result.Message;
                 notificationAlert.Show();

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.JSInterop;
 using Blazorise;
 using Newtonsoft.Json;
+using UserAttendanceApp.Constants;
 using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
 using Microsoft.AspNetCore.Authorization;
@@ -495,7 +496,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
 
                 var response = await Client.SearchWithMongoQueryAsync("AttendanceType", pageNo, pageSize, filter);
                 pageProgressVisible = false;
-                if (response.StatusCode == 200)
+                if (response.StatusCode == (int)ApiStatusCode.Status200OK)
                 {
                     totalCount = response.Result.TotalCount;
                     // The payload arrives as an untyped result and is turned back into view models
@@ -578,7 +579,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
             try
             {
                 var response = await Client.UpdateModuleCollectionAsync("AttendanceType", model._id, updates);
-                if (response.StatusCode != 200)
+                if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
                     alertmessage = response.Result.Message;
                     notificationAlert.Show();
@@ -619,7 +620,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
             pageProgressVisible = true;
             var response = await Client.SearchWithMongoQueryAsync("AttendanceConfiguration", 1,1000, filter);
             pageProgressVisible = false;
-            if (response.StatusCode != 200)
+            if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
                 // On failure only the message is stored. The caller then finds no admin feature
                 // and overwrites alertmessage with the access message.

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Blazorise;
 using Newtonsoft.Json;
+using UserAttendanceApp.Constants;
 using UserAttendanceApp.Services;
 using UserAttendanceApp.ViewModel;
 
@@ -128,7 +129,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
                 return;
             }
             var response = await Client.GetModuleAsync("AttendanceType", Id);
-            if (response.StatusCode != 200)
+            if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
                 alertmessage = response.Result.Message;
                 notificationAlert.Show();
@@ -157,7 +158,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
             var response = isNew
                 ? await Client.CreateModuleCollectionAsync("AttendanceType", document)
                 : await Client.UpdateModuleCollectionAsync("AttendanceType", attendanceType._id, document);
-            if (response.StatusCode != 200)
+            if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
                 alertmessage = response.Result.Message;
                 notificationAlert.Show();
