@@ -30,7 +30,7 @@ namespace UserAttendanceApp.Pages.Attendance
         [Inject] SignOutSessionStateManager SignOutManager { get; set; }
         [Inject] NavigationManager Navigation { get; set; }
         [Inject] AuthenticationStateProvider AuthenticationStateProvider { get; set; }
-        [Inject] Microsoft.AspNetCore.Components.NavigationManager NavigationManager { get; set; }
+        [Inject] NavigationManager NavigationManager { get; set; }
         [Inject] UserAttendanceApiServiceClient Client { get; set; }
         Alert notificationAlert;
         bool pageProgressVisible;
@@ -247,7 +247,7 @@ namespace UserAttendanceApp.Pages.Attendance
                         if (verifyFeature)
                         {
                             rowBuilder.OpenComponent<TableHeaderCell>(12);
-                            rowBuilder.AddAttribute(13, "ColumnSpan", (int?)2);
+                            rowBuilder.AddAttribute(13, "ColumnSpan", 2);
                             rowBuilder.AddAttribute(14, "ChildContent", (RenderFragment)(cellBuilder => cellBuilder.AddContent(15, "Status")));
                             rowBuilder.CloseComponent();
                         }
@@ -484,42 +484,40 @@ namespace UserAttendanceApp.Pages.Attendance
             userBreadcrumb.Add((AccountService.User.Name, AccountService.User._id));
             string mongoQuery = "{\"Active\":true}";
             this.pageProgressVisible = true;
-            var configrationSP = await Client.SearchWithMongoQueryAsync(nameof(AttendanceType), pageNo, 1000, mongoQuery);
-            if (configrationSP.StatusCode != (int)ApiStatusCode.Status200OK)
+            var attendanceTypeSP = await Client.SearchWithMongoQueryAsync(nameof(AttendanceType), pageNo, 1000, mongoQuery);
+            if (attendanceTypeSP.StatusCode != (int)ApiStatusCode.Status200OK)
             {
-                alertmessage = configrationSP.Result.Message;
+                alertmessage = attendanceTypeSP.Result.Message;
                 this.pageProgressVisible = false;
                 return;
             }
-            List<AttendanceTypeViewModel> attendanceTypeList = JsonConvert.DeserializeObject<List<AttendanceTypeViewModel>>(configrationSP.Result.Result.ToString());
+            List<AttendanceTypeViewModel> attendanceTypeList = JsonConvert.DeserializeObject<List<AttendanceTypeViewModel>>(attendanceTypeSP.Result.Result.ToString());
             if (attendanceTypeList.Any())
             {
-                SelectViewModel option = new SelectViewModel
+                attendanceTypes.Add(new SelectViewModel
                 {
                     Text = "",
                     Value = null
-                };
-                attendanceTypes.Add(option);
+                });
                 attendanceTypeList = attendanceTypeList.OrderBy(x => x.Description).ToList();
                 foreach (AttendanceTypeViewModel item in attendanceTypeList)
                 {
-                    SelectViewModel option1 = new SelectViewModel
+                    attendanceTypes.Add(new SelectViewModel
                     {
                         Text = item.Description,
                         Value = item._id
-                    };
-                    attendanceTypes.Add(option1);
+                    });
                 }
 
                 mongoQuery = "{\"Active\":true}";
-                var configrationSP1 = await Client.SearchWithMongoQueryAsync("Role", 1, 1000, mongoQuery);
-                if (configrationSP1.StatusCode != (int)ApiStatusCode.Status200OK)
+                var roleSP = await Client.SearchWithMongoQueryAsync("Role", 1, 1000, mongoQuery);
+                if (roleSP.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
-                    alertmessage = configrationSP1.Result.Message;
+                    alertmessage = roleSP.Result.Message;
                     this.pageProgressVisible = false;
                     return;
                 }
-            roles = JsonConvert.DeserializeObject<List<RoleViewModel>>(configrationSP1.Result.Result.ToString());
+            roles = JsonConvert.DeserializeObject<List<RoleViewModel>>(roleSP.Result.Result.ToString());
                 if (roles.Any())
                 {
                     mongoQuery = "{\"Active\":true,\"RoleId\": \"" + AccountService.User.RoleId + "\"}";
@@ -559,8 +557,7 @@ namespace UserAttendanceApp.Pages.Attendance
                             saveFeature = true;
                     }
 
-                    double freeShow = attendanceConfiguration.FreezeTime;
-                    freezeTime = DateTime.UtcNow.AddHours(2).Date.AddHours(freeShow);
+                    freezeTime = DateTime.UtcNow.AddHours(2).Date.AddHours(attendanceConfiguration.FreezeTime);
                     showSaveButton = saveFeature && DateTime.UtcNow.AddHours(2) <= freezeTime;
                 }
                 userBreadcrumb.Clear();
@@ -606,17 +603,17 @@ namespace UserAttendanceApp.Pages.Attendance
             return Regex.Escape(text).Replace("/", "\\/");
         }
 
-        private async Task GetCollection((string, string) managerUserTupple)
+        private async Task GetCollection((string, string) manager)
         {
             try
             {
                 if (!disableSaveButton)
-                    if (!await JSRuntime.InvokeAsync<bool>("confirm", new object[] { "There are unsaved changes. Do you want to discard?" }))
+                    if (!await JSRuntime.InvokeAsync<bool>("confirm", "There are unsaved changes. Do you want to discard?"))
                         return;
 
                 this.pageProgressVisible = true;
                 disableSaveButton = true;
-                var index = userBreadcrumb.IndexOf(managerUserTupple);
+                var index = userBreadcrumb.IndexOf(manager);
                 if (index >= 0 && string.IsNullOrEmpty(searchText) && (index + 1) != userBreadcrumb.Count)
                 {
                     if ((index + 1) == userBreadcrumb.Count - 1)
@@ -628,9 +625,9 @@ namespace UserAttendanceApp.Pages.Attendance
                     }
                 }
                 else if (index < 0)
-                    userBreadcrumb.Add((managerUserTupple.Item1, managerUserTupple.Item2));
+                    userBreadcrumb.Add(manager);
 
-                previousManager = managerUserTupple;
+                previousManager = manager;
                 userAttendanceViewModels = new List<UserAttendanceViewModel>();
                 var mongoQuery = string.Empty;
                 List<string> aggregateQuery = new List<string>();
@@ -638,10 +635,10 @@ namespace UserAttendanceApp.Pages.Attendance
                 {
                     var searchPattern = EscapeSearchPattern(searchText);
                     aggregateQuery.Add("{\"$match\":{\"$or\":[{\"TerminationDate\": null},{\"TerminationDate\":{ $gte: ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\")}}]}}");
-                    aggregateQuery.Add("{\"$match\":{\"$or\":[{\"Name\": /" + searchPattern + "/i},{\"AD\": /" + searchPattern + "/i},{\"Surname\": /" + searchPattern + "/i}],\"Active\":true,\"ManagerUserId\": {\"$in\":[" + managerUserTupple.Item1 + "]}}}");
+                    aggregateQuery.Add("{\"$match\":{\"$or\":[{\"Name\": /" + searchPattern + "/i},{\"AD\": /" + searchPattern + "/i},{\"Surname\": /" + searchPattern + "/i}],\"Active\":true,\"ManagerUserId\": {\"$in\":[" + manager.Item1 + "]}}}");
                 }
                 else
-                    aggregateQuery.Add("{\"$match\":{\"$or\":[{\"TerminationDate\": null},{\"TerminationDate\":{ $gte: ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\")}}],\"Active\":true,\"ManagerUserId\": {\"$in\":[" + managerUserTupple.Item1 + "]}}}");
+                    aggregateQuery.Add("{\"$match\":{\"$or\":[{\"TerminationDate\": null},{\"TerminationDate\":{ $gte: ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\")}}],\"Active\":true,\"ManagerUserId\": {\"$in\":[" + manager.Item1 + "]}}}");
 
                 var getUserList = await Client.SearchWithMongoAggregateAsync("User", 1, 10000, aggregateQuery);
                 if (getUserList.StatusCode != (int)ApiStatusCode.Status200OK)
@@ -672,8 +669,8 @@ namespace UserAttendanceApp.Pages.Attendance
                             userAttendanceViewModels.Add(user);
                         }
 
-                        var contatins = string.Join(",", userAttendanceViewModels.Select(x => "\"" + x.UserId + "\""));
-                        mongoQuery = "{\"AttendanceDate\":ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\"), \"Active\":true,\"UserId\":{\"$in\":[" + contatins + "]}}";
+                        var userIds = string.Join(",", userAttendanceViewModels.Select(x => "\"" + x.UserId + "\""));
+                        mongoQuery = "{\"AttendanceDate\":ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-dd") + "\"), \"Active\":true,\"UserId\":{\"$in\":[" + userIds + "]}}";
                         var getAttendanceList = await Client.SearchWithMongoQueryAsync(nameof(AttendanceRegister), pageNo, 10000, mongoQuery);
                         if (getAttendanceList.StatusCode != (int)ApiStatusCode.Status200OK)
                         {
@@ -723,30 +720,30 @@ namespace UserAttendanceApp.Pages.Attendance
             base.StateHasChanged();
         }
 
-        private async Task VerifyCompleteAll(string userId, bool isVefiry)
+        private async Task VerifyCompleteAll(string userId, bool isVerifier)
         {
             if (DateTime.UtcNow.AddHours(2) <= freezeTime)
             {
                 this.pageProgressVisible = true;
-                var getVerifyCompleteAttendanceUserList = await Client.VerifyCompleteAttendanceAsync(new VerifyCompleteAttendanceRequest
+                var verifyCompleteAttendanceSP = await Client.VerifyCompleteAttendanceAsync(new VerifyCompleteAttendanceRequest
                 {
                     UserId = AccountService.User._id,
                     AttendanceDate = attendanceDate.Date,
                     FirstUserSearch = userId,
                     HasCompleteRights = completeFeature,
-                    IsVerifier = isVefiry
+                    IsVerifier = isVerifier
                 });
 
-                if (getVerifyCompleteAttendanceUserList.StatusCode != (int)ApiStatusCode.Status200OK)
+                if (verifyCompleteAttendanceSP.StatusCode != (int)ApiStatusCode.Status200OK)
                 {
-                    alertmessage = getVerifyCompleteAttendanceUserList.Result;
+                    alertmessage = verifyCompleteAttendanceSP.Result;
                     this.notificationAlert.Show();
                     this.pageProgressVisible = false;
                     return;
                 }
-                else if (string.IsNullOrEmpty(getVerifyCompleteAttendanceUserList.Result) || getVerifyCompleteAttendanceUserList.Result != "Success")
+                else if (string.IsNullOrEmpty(verifyCompleteAttendanceSP.Result) || verifyCompleteAttendanceSP.Result != "Success")
                 {
-                    alertmessage = getVerifyCompleteAttendanceUserList.Result;
+                    alertmessage = verifyCompleteAttendanceSP.Result;
                     this.notificationAlert.Show();
                     this.pageProgressVisible = false;
                     return;
@@ -774,11 +771,11 @@ namespace UserAttendanceApp.Pages.Attendance
                 foreach (var model in userAttendanceViewModels.Where(x => x.ValueChanged))
                 {
                     var search = "{\"AttendanceDate\":ISODate(\"" + attendanceDate.Date.ToString("yyyy-MM-ddT00:00:00.000+00:00") + "\"), \"Active\":true,\"UserId\":\"" + model.UserId + "\"}";
-                    var getattendanceList = await Client.SearchWithMongoQueryAsync(nameof(AttendanceRegister), pageNo, pageNo, search);
+                    var getAttendanceList = await Client.SearchWithMongoQueryAsync(nameof(AttendanceRegister), pageNo, pageNo, search);
 
-                    if (getattendanceList.StatusCode != (int)ApiStatusCode.Status200OK)
+                    if (getAttendanceList.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
-                        alertmessage = getattendanceList.Result.Message;
+                        alertmessage = getAttendanceList.Result.Message;
                         this.notificationAlert.Show();
                         // Nothing is saved, so the edits stay on screen for another try.
                         this.pageProgressVisible = false;
@@ -787,7 +784,7 @@ namespace UserAttendanceApp.Pages.Attendance
                     }
                     else
                     {
-                        var attendanceList = JsonConvert.DeserializeObject<List<AttendanceRegisterViewModel>>(getattendanceList.Result.Result.ToString());
+                        var attendanceList = JsonConvert.DeserializeObject<List<AttendanceRegisterViewModel>>(getAttendanceList.Result.Result.ToString());
                         AttendanceRegisterViewModel attendance = new AttendanceRegisterViewModel
                         {
                             _id = model._id,
@@ -826,8 +823,8 @@ namespace UserAttendanceApp.Pages.Attendance
                         }
                         Dictionary<string, object> dict = attendance.GetType().GetProperties().ToDictionary(prop => prop.Name, prop => prop.GetValue(attendance));
                         AddModuleRequest request = new AddModuleRequest();
-                        foreach (var abc in dict)
-                            request.Add(abc.Key, abc.Value);
+                        foreach (var entry in dict)
+                            request.Add(entry.Key, entry.Value);
                         bulkUpsert.Add(request);
                     }
                 }
@@ -863,11 +860,11 @@ namespace UserAttendanceApp.Pages.Attendance
             if (adminFeature)
                 return false;
             if (completeFeature)
-                return !string.IsNullOrEmpty(model.CompletedByUserId) ? true : false;
+                return !string.IsNullOrEmpty(model.CompletedByUserId);
             else if (verifyFeature && !string.IsNullOrEmpty(model.VerifiedByUserId))
                 return true;
             else
-                return !saveFeature || !string.IsNullOrEmpty(model.VerifiedByUserId) ? true : false;
+                return !saveFeature || !string.IsNullOrEmpty(model.VerifiedByUserId);
         }
     }
 }
