@@ -291,7 +291,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     {
                         dateBuilder.OpenComponent<DatePicker<DateTime>>(117);
                         dateBuilder.AddAttribute(118, "Date", addDate);
-                        dateBuilder.AddAttribute(119, "DateChanged", EventCallback.Factory.Create<DateTime>(this, AddToDateChanged));
+                        dateBuilder.AddAttribute(119, "DateChanged", EventCallback.Factory.Create<DateTime>(this, OnAddDateChanged));
                         dateBuilder.CloseComponent();
                     }));
                     labelBuilder.CloseComponent();
@@ -486,13 +486,13 @@ namespace UserAttendanceApp.Pages.AttendanceReport
             }
             else
             {
-                await GetAttendaceConfig();
+                await GetAttendanceConfig();
                 if (attendanceConfiguration?.Features.Any(x => x.ToLower() == "admin") == true)
                 {
                     adminFeature = true;
-                    string leavetype = "{\"Active\":true}";
+                    string query = "{\"Active\":true}";
                     pageLoadProgressVisible = true;
-                    var response = await Client.SearchWithMongoQueryAsync("AttendanceType", 1, 1000, leavetype);
+                    var response = await Client.SearchWithMongoQueryAsync("AttendanceType", 1, 1000, query);
                     pageLoadProgressVisible = false;
                     if (response.StatusCode != (int)ApiStatusCode.Status200OK)
                     {
@@ -500,15 +500,13 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     }
                     else
                     {
-                        var attendanceTyperesult = JsonConvert.DeserializeObject<List<AttendanceTypeViewModel>>(response.Result.Result.ToString());
-                        if (attendanceTyperesult.Any())
+                        var attendanceTypeResult = JsonConvert.DeserializeObject<List<AttendanceTypeViewModel>>(response.Result.Result.ToString());
+                        if (attendanceTypeResult.Any())
                         {
-                            SelectViewModel attendanceType = new SelectViewModel { Text = "", Value = null };
-                            this.attendanceTypes.Add(attendanceType);
-                            foreach (var item in attendanceTyperesult)
+                            this.attendanceTypes.Add(new SelectViewModel { Text = "", Value = null });
+                            foreach (var item in attendanceTypeResult)
                             {
-                                SelectViewModel ot = new SelectViewModel { Text = item.Description, Value = item._id };
-                                this.attendanceTypes.Add(ot);
+                                this.attendanceTypes.Add(new SelectViewModel { Text = item.Description, Value = item._id });
                             }
                         }
                     }
@@ -526,13 +524,13 @@ namespace UserAttendanceApp.Pages.AttendanceReport
 
 
 
-        private async Task GetAttendaceConfig()
+        private async Task GetAttendanceConfig()
         {
-            string leavetype = "{\"Active\":true,\"RoleId\": \"" + AccountService.User.RoleId + "\"}";
+            string query = "{\"Active\":true,\"RoleId\": \"" + AccountService.User.RoleId + "\"}";
             pageProgressVisible = true;
             var response =
                 await Client.SearchWithMongoQueryAsync("AttendanceConfiguration",
-                    1, 1000, leavetype);
+                    1, 1000, query);
             pageProgressVisible = false;
             if (response.StatusCode != (int)ApiStatusCode.Status200OK)
             {
@@ -597,10 +595,6 @@ namespace UserAttendanceApp.Pages.AttendanceReport
                     var userResult = JsonConvert.DeserializeObject<UserViewModel>(response.Result.Result.ToString());
                     if (userResult != null)
                     {
-                        UserAttendanceViewModel userAttendanceViewModel = new UserAttendanceViewModel();
-                        userAttendanceViewModel.Name = userResult.Name;
-                        userAttendanceViewModel.Surname = userResult.Surname;
-                        userAttendanceViewModel.UserId = userResult._id;
                         query = "{\"AttendanceDate\":{ $gte: ISODate(\"" + fromDate.Date.ToString("yyyy-MM-dd") + "\"), $lte: ISODate(\"" + toDate.Date.ToString("yyyy-MM-dd") + "\")}, \"Active\":true,\"UserId\":\"" + userId + "\"}";
                         var attendanceResponse =
                             await Client.SearchWithMongoQueryAsync(
@@ -712,7 +706,7 @@ namespace UserAttendanceApp.Pages.AttendanceReport
             attendanceRegisterViewModel.Clear();
             StateHasChanged();
         }
-        private void AddToDateChanged(DateTime date)
+        private void OnAddDateChanged(DateTime date)
         {
             addDate = date;
             StateHasChanged();
