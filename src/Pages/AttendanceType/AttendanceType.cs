@@ -315,7 +315,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
                     rowBuilder.CloseComponent();
                     rowBuilder.OpenComponent<TableRowCell>(96);
                     // Spans two columns although the header has a single Actions column.
-                    rowBuilder.AddAttribute(97, "ColumnSpan", (int?)2);
+                    rowBuilder.AddAttribute(97, "ColumnSpan", 2);
                     rowBuilder.AddAttribute(98, "ChildContent", (RenderFragment)(cellBuilder =>
                     {
                         cellBuilder.OpenComponent<Button>(99);
@@ -557,9 +557,9 @@ namespace UserAttendanceApp.Pages.AttendanceType
             StateHasChanged();
         }
 
-        private async Task OnEdit(string Id)
+        private async Task OnEdit(string id)
         {
-            NavigationManager.NavigateTo($"/AttendanceType/Edit/{Id}", false);
+            NavigationManager.NavigateTo($"/AttendanceType/Edit/{id}", false);
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace UserAttendanceApp.Pages.AttendanceType
 
         private async Task OnAddAttendanceType()
         {
-            NavigationManager.NavigateTo($"/AttendanceType/Create", false);
+            NavigationManager.NavigateTo("/AttendanceType/Create", false);
         }
         private void HideModal()
         {
