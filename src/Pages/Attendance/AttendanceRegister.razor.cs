@@ -282,15 +282,9 @@ namespace UserAttendanceApp.Pages.Attendance
                 return;
             }
 
-            // Without a configuration the message that OnInitializedAsync set is shown instead.
-            if (string.IsNullOrEmpty(attendanceConfiguration?._id))
-            {
-                notificationAlert.Show();
-                return;
-            }
-
-            // A message that a load or search set stays; the freeze text only fills an empty alert.
-            if (string.IsNullOrEmpty(alertmessage))
+            // A message that a load or search set stays; the freeze text only fills an empty alert,
+            // and only for a configured role.
+            if (!string.IsNullOrEmpty(attendanceConfiguration?._id) && string.IsNullOrEmpty(alertmessage))
                 alertmessage = "Freezing time is passed. So, attendance cannot be recorded/updated.";
             notificationAlert.Show();
         }
